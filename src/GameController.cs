@@ -569,7 +569,6 @@ public class GameController : MonoBehaviour
 				GameObject[] buttons = GameObject.FindGameObjectsWithTag ("Button");
 				for (int i = 0; i < buttons.Length; i++) {
 						buttons [i].GetComponent<ButtonState> ().TouchUp ();
-						break;
 				}
 
 				// Releasing the touch always ends path drawing for the selected plane.
@@ -582,7 +581,6 @@ public class GameController : MonoBehaviour
 				GameObject[] buttons = GameObject.FindGameObjectsWithTag ("Button");
 				for (int i = 0; i < buttons.Length; i++) {
 						buttons [i].GetComponent<ButtonState> ().TouchUp ();
-						break;
 				}
 		
 				m_plane = null;

@@ -191,6 +191,19 @@ public class GameTests
 	}
 
 	[Fact]
+	public void ReleasingEitherButtonReleasesBoth()
+	{
+		GameScene scene = NewScene();
+		Run(scene, "down 752 360", "up 752 360", "resume", "down 752 276", "up 752 276", "resume");
+		foreach (GameObject go in new[] { scene.m_controller.m_pauseButton, scene.m_controller.m_helpButton })
+		{
+			ButtonState button = go.GetComponent<ButtonState>();
+			Assert.False(button.m_bPressed);
+			Assert.Same(button.m_texture1, go.renderer.sharedMaterial.mainTexture);
+		}
+	}
+
+	[Fact]
 	public void ShowHelpShowsHelpAndTheIntroductionOnce()
 	{
 		PlayerPrefs.SetInt("ShowHelp", 1);
