@@ -97,6 +97,9 @@ public class GameScene
 		return scene;
 	}
 
+	/// <summary>
+	/// A child of parent, or a prefab out of the scene when parent is null.
+	/// </summary>
 	static GameObject Make(GameObject parent, string name, string tag, Vector3 position, Vector3 scale)
 	{
 		GameObject go = parent == null ? GameObject.CreatePrefab(name) : new GameObject(name);

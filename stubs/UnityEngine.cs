@@ -625,7 +625,7 @@ namespace UnityEngine
 		/// </summary>
 		internal static IEnumerable<GameObject> Scene { get { return s_objects.Where(o => o.inScene && o.activeInHierarchy); } }
 
-		internal static IEnumerable<T> Active<T>() { return Scene.SelectMany(o => o.m_components.OfType<T>()).ToList(); }
+		internal static List<T> Active<T>() { return Scene.SelectMany(o => o.m_components.OfType<T>()).ToList(); }
 
 		/// <summary>
 		/// Empties the scene and sets time, input, sound and level back to their start.
@@ -650,7 +650,7 @@ namespace UnityEngine
 		{
 			Time.deltaTime = deltaTime;
 			Time.time += deltaTime;
-			List<MonoBehaviour> scripts = Active<MonoBehaviour>().ToList();
+			List<MonoBehaviour> scripts = Active<MonoBehaviour>();
 			foreach (MonoBehaviour script in scripts.Where(s => !s.m_started))
 			{
 				script.m_started = true;
@@ -747,7 +747,7 @@ namespace UnityEngine
 		/// </summary>
 		static void CheckTriggers()
 		{
-			List<Collider> colliders = Active<Collider>().ToList();
+			List<Collider> colliders = Active<Collider>();
 			List<Bounds> boxes = colliders.Select(c => c.bounds).ToList();
 			HashSet<Tuple<Collider, Collider>> now = new HashSet<Tuple<Collider, Collider>>();
 			for (int i = 0; i < colliders.Count; i++)
