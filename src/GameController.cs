@@ -359,12 +359,13 @@ public class GameController : MonoBehaviour
 													plane.m_planeGO.SetActive (true);
 													// Resets every per-round visual and flag on a pooled
 													// plane: ring hidden, health zero, full alpha,
-													// auto-move on. Otherwise a reused plane would keep
-													// state from its last trip.
+													// auto-move on, the speed of a new plane. Otherwise
+													// a reused plane would keep state from its last trip.
 													plane.m_planeGO.transform.Find("Ring").gameObject.SetActive(false);
 													plane.m_planeGO.transform.position = m_startPoint.transform.position;
 													plane.m_planeGO.transform.rotation = m_startPoint.transform.rotation;
 													plane.m_bAutoMove = true;
+													plane.m_normalSpeed = 0.4f;
 							
 													plane.m_currentHealth = 0;
 													plane.m_healthBar.transform.localScale = new Vector3 (plane.m_currentHealth, plane.m_healthBar.transform.localScale.y, plane.m_healthBar.transform.localScale.z);

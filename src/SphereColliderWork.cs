@@ -15,13 +15,13 @@ public class SphereColliderWork : MonoBehaviour
 	{
 		if (other.tag == "SphereCollider") 
 		{
-			// The ring shows only on the first entry while m_ringEnabled is set. The horn plays on
-			// every entry when sound is on.
+			// The ring shows on the first of the overlapping entries while m_ringEnabled is set, and
+			// every entry is counted. The horn plays on every entry when sound is on.
 			if (m_triggerEnters == 0 && m_ringEnabled) 
 			{
 				m_ring.SetActive (true);
-				m_triggerEnters++;				
 			}
+			m_triggerEnters++;
 
 			if(SoundManager.IsSoundEnabled())
 			{

@@ -130,6 +130,13 @@ public class GameTests
 		Assert.False(GameScene.Get<bool>(empty, "m_bAutoMove"));
 		Assert.Empty(GameScene.Get<IList>(empty, "m_points"));
 		Assert.InRange(PlaneGO(empty).transform.position.x, 2.5f, 3.5f);
+
+		IList pool = GameScene.Get<IList>(scene.m_controller, "m_planesNotInGame");
+		pool.Remove(plane);
+		pool.Insert(0, plane);
+		for (int i = 0; i < 200 && pool.Contains(plane); i++)
+			Run(scene, "wait 0.05");
+		Assert.Equal(0.4f, GameScene.Get<float>(plane, "m_normalSpeed"));
 	}
 
 	[Fact]
@@ -158,6 +165,26 @@ public class GameTests
 			Run(scene, "wait 0.1");
 		Assert.False(Paused(scene));
 		Assert.Contains(Played(), s => s == "Horn1" || s == "Horn2");
+	}
+
+	[Fact]
+	public void TheRingStaysWhileAnyPlaneIsNearAndShowsAgainOnTheNextNearMiss()
+	{
+		GameScene scene = NewScene();
+		Run(scene, "key Escape");
+		GameObject[] planes = GameScene.Get<IList>(scene.m_controller, "m_planesNotInGame").Cast<object>().Take(3).Select(PlaneGO).ToArray();
+		foreach (GameObject plane in planes)
+			plane.SetActive(true);
+		planes[0].transform.position = new Vector3(0, 0, -3);
+		GameObject ring = planes[0].transform.Find("Ring").gameObject;
+		bool[] shown = new[] { 1f, 10f, 10f, 1f }.Zip(new[] { -1f, -1f, -10f, -10f }, (b, c) =>
+		{
+			planes[1].transform.position = new Vector3(b, 0, -3);
+			planes[2].transform.position = new Vector3(c, 0, -3);
+			Run(scene, "wait 0.05");
+			return ring.activeSelf;
+		}).ToArray();
+		Assert.Equal(new[] { true, true, false, true }, shown);
 	}
 
 	[Fact]
