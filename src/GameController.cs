@@ -398,28 +398,28 @@ public class GameController : MonoBehaviour
 						if (Input.touchCount > 0) {
 								Touch touch = Input.GetTouch (0);
 								if (touch.phase == TouchPhase.Began) {
-										TouchDownAt ((Vector3)Input.GetTouch (0).position);
+										TouchDownAt (Input.GetTouch (0).position);
 								}
 						}
 			
 						if (Input.touchCount > 0) {
 								Touch touch = Input.GetTouch (0);
 								if (touch.phase == TouchPhase.Moved) {
-										TouchMovedAt ((Vector3)Input.GetTouch (0).position);				
+										TouchMovedAt (Input.GetTouch (0).position);				
 								}
 						}
 			
 						if (Input.touchCount > 0) {
 								Touch touch = Input.GetTouch (0);
 								if (touch.phase == TouchPhase.Ended) {
-										TouchUpAt ((Vector3)Input.GetTouch (0).position);										
+										TouchUpAt (Input.GetTouch (0).position);										
 								}
 						}
 			
 						if (Input.touchCount > 0) {
 								Touch touch = Input.GetTouch (0);
 								if (touch.phase == TouchPhase.Canceled) {
-										TouchCanceled ((Vector3)Input.GetTouch (0).position);										
+										TouchCanceled (Input.GetTouch (0).position);										
 								}
 						}
 				} else {
@@ -474,7 +474,7 @@ public class GameController : MonoBehaviour
 								for (int i = 0; i < m_planes.Count; i++) {
 										AiroPlane plane = (AiroPlane)m_planes [i];
 										if (plane.m_planeGO.renderer.bounds.Contains (hitPoint)) {
-												m_plane = (AiroPlane)m_planes [i];
+												m_plane = plane;
 								
 												// A value other than -100 marks that a plane was
 												// grabbed, which allows TouchMovedAt to draw.

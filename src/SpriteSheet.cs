@@ -43,8 +43,6 @@ public class SpriteSheet : MonoBehaviour {
 		textureAtlasSize = back.GetMetaDataFor(atlasFilePath);
 		
 		Rect baseRect;
-		Vector2 convertedRectSize;
-		Vector2 convertedRectOffset;
 
 		baseRect = back.GetRectFor(imageFileName[0], atlasFilePath);
 		offset = new Vector2(baseRect.x, baseRect.y);
@@ -52,11 +50,9 @@ public class SpriteSheet : MonoBehaviour {
 		// At scaleDownFactor 1, an image 256 pixels wide gives an x scale of 2.56.
 		transform.localScale = new Vector3(size.x / (scaleDownFactor * 100), transform.localScale.y, size.y / (scaleDownFactor * 100));
 		
-		convertedRectSize = new Vector2(size.x / textureAtlasSize.x, size.y / textureAtlasSize.y);
+		convertedSize = new Vector2(size.x / textureAtlasSize.x, size.y / textureAtlasSize.y);
 		// Atlas y runs top-down and UV y runs bottom-up: y 0 and height 64 in a 256 atlas gives
 		// 0.75.
-		convertedRectOffset = new Vector2(offset.x / textureAtlasSize.x, 1f - offset.y / textureAtlasSize.y - convertedRectSize.y);
-		convertedSize = convertedRectSize;
-		convertedOffset = convertedRectOffset;
+		convertedOffset = new Vector2(offset.x / textureAtlasSize.x, 1f - offset.y / textureAtlasSize.y - convertedSize.y);
 	}
 }
